@@ -1,0 +1,12 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Which side of the screen a cutscene speaker appears on.
+/// </summary>
+public enum CutsceneSpeakerSide
+{
+    Left,
+    Right
+}
