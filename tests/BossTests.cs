@@ -71,6 +71,10 @@ public class BossTests : SceneTest
         Assert.False(attack.IsCoolingDown);
         Assert.False(Scenes.Fight.CooldownBar.enabled);
         Assert.Equal(0f, Scenes.Fight.CooldownBar.fillAmount);
+
+        // The hero's reaction comes three seconds after J, when the swing is over, and does nothing.
+        Seconds(1.5f);
+        Assert.True(HeroX > BossX);
     }
 
     [Fact]

@@ -79,13 +79,21 @@ public class CutsceneTests : SceneTest
     public void ZeroSecondsPerCharacterShowsTheLineWholeAfterItsDelay()
     {
         Engine.Start("IntroScene");
+        // After the director's first frame, which hides the box.
+        Engine.Step();
         var ui = GameObject.FindAnyObjectByType<CutsceneDialogueUI>();
         var line = new CutsceneDialogueLine { speakerName = "Red", text = "Now.", preLineDelay = 0.5f, speakerSide = CutsceneSpeakerSide.Right };
         ui.StartCoroutine(ui.PlayLine(line, 0f, () => false));
 
         Seconds(0.4f);
         Assert.False(Scenes.Intro.DialogueBox.activeSelf);
-        Seconds(0.2f);
+
+        while (!Scenes.Intro.DialogueBox.activeSelf)
+        {
+            Engine.Step();
+        }
+
+        // Whole on the frame the box appears, not typed.
         Assert.Equal("Now.", Scenes.Intro.Line.text);
         Assert.Equal(Color.white, Scenes.Intro.RightPortrait.color);
     }
