@@ -115,10 +115,13 @@ namespace UnityEngine
                 return false;
             }
 
+            Vector2[] before = own.Corners(Vector2.zero);
+            Vector2[] after = own.Corners(shift);
+
             return Colliders(~0).Any(other =>
                 other.attachedRigidbody != null && other.attachedRigidbody != body && !ignored.Contains((own, other))
-                && !Overlap(own.Corners(Vector2.zero), other.Corners(Vector2.zero))
-                && Overlap(own.Corners(shift), other.Corners(Vector2.zero)));
+                && !Overlap(before, other.Corners(Vector2.zero))
+                && Overlap(after, other.Corners(Vector2.zero)));
         }
 
         // Separating axes: two rectangles overlap unless an edge normal of one separates them.
