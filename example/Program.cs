@@ -29,7 +29,15 @@ public static class Program
                 continue;
             }
 
-            Input.Hold(words.Skip(1).Select(Enum.Parse<KeyCode>).ToArray());
+            string unknown = words.Skip(1).FirstOrDefault(word => !Enum.TryParse(word, true, out KeyCode key) || !Enum.IsDefined(key));
+
+            if (unknown != null)
+            {
+                Console.WriteLine($"Skipped '{line}': {unknown} is not a key.");
+                continue;
+            }
+
+            Input.Hold(words.Skip(1).Select(word => Enum.Parse<KeyCode>(word, true)).ToArray());
             Engine.Step(frames);
             Console.WriteLine(Status());
         }
