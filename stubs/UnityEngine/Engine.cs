@@ -308,12 +308,9 @@ namespace UnityEngine.SceneManagement
 
         internal static void LoadPending()
         {
-            string sceneName = pending;
-            pending = null;
-
-            if (sceneName != null)
+            if (pending != null)
             {
-                Load(sceneName);
+                Load(pending);
             }
         }
 

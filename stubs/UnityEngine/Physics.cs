@@ -118,10 +118,9 @@ namespace UnityEngine
             Vector2[] before = own.Corners(Vector2.zero);
             Vector2[] after = own.Corners(shift);
 
-            return Colliders(~0).Any(other =>
-                other.attachedRigidbody != null && other.attachedRigidbody != body && !ignored.Contains((own, other))
-                && !Overlap(before, other.Corners(Vector2.zero))
-                && Overlap(after, other.Corners(Vector2.zero)));
+            return Colliders(~0).Where(other => other.attachedRigidbody != null && other.attachedRigidbody != body && !ignored.Contains((own, other)))
+                .Select(other => other.Corners(Vector2.zero))
+                .Any(corners => !Overlap(before, corners) && Overlap(after, corners));
         }
 
         // Separating axes: two rectangles overlap unless an edge normal of one separates them.
