@@ -32,6 +32,9 @@ public class HealthBarUI : MonoBehaviour
     /// </summary>
     private void Update()
     {
+        if (fillImage == null)
+            return;
+
         UpdateTargetFill();
 
         // Обычная смена полоски без плавности.

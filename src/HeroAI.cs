@@ -90,6 +90,16 @@ public class HeroAI : MonoBehaviour
             health.OnHealthChanged -= HandleHealthChanged;
             health.OnDied -= HandleDied;
         }
+
+        // The freeze coroutine stops with the object, so the freeze is lifted here; otherwise the
+        // hero would stay frozen once the object is back.
+        if (freezeRoutine != null)
+        {
+            freezeRoutine = null;
+            isFrozen = false;
+            movement?.SetMovementLocked(false);
+            animatorDriver?.SetFrozen(false);
+        }
     }
 
     private void Update()

@@ -63,6 +63,19 @@ public class HeroAttack : MonoBehaviour
         }
     }
 
+    private void OnDisable()
+    {
+        // The attack coroutine stops with the object and never reaches its end, so the attack is
+        // ended here; otherwise CanAttack would fail for good once the object is back. The lock is
+        // released only for a running attack, since it may belong to a roll or the potion.
+        if (isAttacking && animatorDriver != null)
+        {
+            animatorDriver.UnlockAction();
+        }
+
+        isAttacking = false;
+    }
+
     public void SetDamageMultiplier(float multiplier)
     {
         // Negative multipliers count as zero. Example: base 15 at 0.55 gives 8.25, rounded to 8.

@@ -20,6 +20,7 @@ public class HitFlash : MonoBehaviour
     private Material[][] originalMaterials;
     private Coroutine flashRoutine;
     private int previousHealth;
+    private bool ownsFlashMaterial;
 
     private void Reset()
     {
@@ -86,6 +87,15 @@ public class HitFlash : MonoBehaviour
         }
 
         FlashOff();
+    }
+
+    private void OnDestroy()
+    {
+        // Only the material made at runtime is destroyed; an assigned one is a project asset.
+        if (ownsFlashMaterial)
+        {
+            Destroy(flashMaterial);
+        }
     }
 
     private void HandleHealthChanged(int currentHealth, int maxHealth)
@@ -191,6 +201,7 @@ public class HitFlash : MonoBehaviour
         {
             color = flashColor
         };
+        ownsFlashMaterial = true;
     }
 
     private void FlashOn()

@@ -32,6 +32,29 @@ public class OverheadHealthBarUI : MonoBehaviour
         {
             worldCamera = Camera.main;
         }
+
+        // Subscribed for the bar's whole life, not in OnEnable: a bar hidden on death gets no
+        // Update, so only this event can show it again when the health comes back.
+        if (health != null)
+        {
+            health.OnHealthChanged += HandleHealthChanged;
+        }
+    }
+
+    private void OnDestroy()
+    {
+        if (health != null)
+        {
+            health.OnHealthChanged -= HandleHealthChanged;
+        }
+    }
+
+    private void HandleHealthChanged(int currentHealth, int maxHealth)
+    {
+        if (hideWhenDead && currentHealth > 0)
+        {
+            gameObject.SetActive(true);
+        }
     }
 
     // Запоминаем целевое значение и сразу ставим полоску без лишней анимации.

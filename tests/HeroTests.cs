@@ -24,6 +24,24 @@ public class HeroTests : SceneTest
     }
 
     [Fact]
+    public void HeroDeactivatedMidAttackOrFreezeActsAgainOnceBack()
+    {
+        StartFight();
+        HeroWalksIn();
+        Assert.True(Hero<HeroAttack>().IsAttacking);
+
+        Scenes.Fight.Hero.SetActive(false);
+        Scenes.Fight.Hero.SetActive(true);
+        Assert.True(Hero<HeroAttack>().CanAttack());
+
+        Hero<HeroAI>().Freeze(5f);
+        Scenes.Fight.Hero.SetActive(false);
+        Scenes.Fight.Hero.SetActive(true);
+        Assert.False(Hero<HeroAnimatorDriver>().IsFrozen);
+        Assert.True(Hero<HeroAttack>().CanAttack());
+    }
+
+    [Fact]
     public void HeroWithoutStaminaDoesNotAttack()
     {
         StartFight();

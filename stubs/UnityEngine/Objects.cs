@@ -24,6 +24,16 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
 
+        // Only runtime assets such as materials are destroyed this way; they hold no native memory
+        // here, so destroying one just makes it compare equal to null.
+        public static void Destroy(Object obj)
+        {
+            if (obj is not null)
+            {
+                obj.destroyed = true;
+            }
+        }
+
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectsByType<T>().FirstOrDefault();
 
         public static T[] FindObjectsByType<T>(FindObjectsInactive inactive = FindObjectsInactive.Exclude) where T : Object =>
