@@ -95,10 +95,7 @@ public class HeroAI : MonoBehaviour
         // hero would stay frozen once the object is back.
         if (freezeRoutine != null)
         {
-            freezeRoutine = null;
-            isFrozen = false;
-            movement?.SetMovementLocked(false);
-            animatorDriver?.SetFrozen(false);
+            EndFreeze();
         }
     }
 
@@ -173,6 +170,11 @@ public class HeroAI : MonoBehaviour
 
         yield return new WaitForSeconds(duration);
 
+        EndFreeze();
+    }
+
+    private void EndFreeze()
+    {
         isFrozen = false;
         movement?.SetMovementLocked(false);
         animatorDriver?.SetFrozen(false);
