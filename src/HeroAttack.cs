@@ -129,8 +129,7 @@ public class HeroAttack : MonoBehaviour
         }
 
         // The sound plays before the routine runs, even if the animator then refuses the attack.
-        var audioManager = GameAudioManager.Instance;
-        audioManager?.PlayHeroAttackSound();
+        GameAudioManager.Instance?.PlayHeroAttackSound();
 
         StartCoroutine(AttackRoutine());
     }
@@ -241,8 +240,7 @@ public class HeroAttack : MonoBehaviour
             if (health != null)
             {
                 health.TakeDamage(damage);
-                var feedback = GameFeelManager.Instance;
-                feedback?.PlayHitFeedback();
+                GameFeelManager.Instance?.PlayHitFeedback();
                 return;
             }
 
