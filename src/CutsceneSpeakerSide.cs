@@ -1,7 +1,3 @@
-using DG.Tweening;
-using UnityEngine;
-using UnityEngine.UI;
-
 /// <summary>
 /// Which side of the screen a cutscene speaker appears on.
 /// </summary>
